@@ -90,9 +90,137 @@ namespace SqlServerStandIn
             Add("SP_City-State", 22, Insert("Country", "CountryId", false));
             Add("SP_City-State", 23, Insert("State", "StateId", false));
             Add("SP_City-State", 24, Insert("City", "CityId", false));
-            Add("SP_City-State", 28, Check("CountryId", true, "Country"));
-            Add("SP_City-State", 29, Check("StateId", true, "State"));
-            Add("SP_City-State", 30, Check("CityId", true, "City"));
+            Add("SP_City-State", 28, Check("CountryId", true, new[] { "CountryName" }, "Country"));
+            Add("SP_City-State", 29, Check("StateId", true, new[] { "State", "CountryId" }, "State"));
+            Add("SP_City-State", 30, Check("CityId", true, new[] { "City", "StateId" }, "City"));
+
+            string[] customerLists = { "Address_Details", "Contact_Details", "Bank_Details", "TestingChargeDetail", "TDCDetail", "ImagePathDetails" };
+            Add("SP_Customer_Master", 1, Insert("Customer", "CustomerId", true, customerLists));
+            Add("SP_Customer_Master", 13, UpdateCustomer(Update("Customer", "CustomerId", customerLists)));
+            Add("SP_Customer_Master", 12, Read("Customer"));
+            Add("SP_Customer_Master", 21, Read("Customer.Bank_Details"));
+            Add("SP_Customer_Master", 27, Read("Customer.TestingChargeDetail"));
+            Add("SP_Customer_Master", 33, Delete("Customer.TestingChargeDetail", "TestingChargeID"));
+            Add("SP_Customer_Master", 40, Check("CustomerId", false, new[] { "CustomerName", "Customerflag", "EntityId" }, "Customer"));
+            Add("SP_Customer_Master", 44, Check("CustomerId", false, new[] { "CustomerCode", "Customerflag", "EntityId" }, "Customer"));
+
+            Add("Die_Master", 16, Read("Metal", (call, row) => !(call.Flag("AssemblyNotFetch") && IsTrue(Get(row, "IsAssembly")))));
+            Add("Sp_WareHouse", 4, Read("Location"));
+            Add("Sp_WareHouse", 5, Read("Location"));
+            Add("LedgerGroup_Select", 0, Read("LedgerGroup"));
+
+            Add("Manage_CommonData", 3, Read("CommonData"));
+            Add("Manage_CommonData", 4, Insert("CommonData", "CommonDataId", false));
+            Add("Manage_CommonData", 5, Update("CommonData", "CommonDataId"));
+            Add("Manage_CommonData", 6, Delete("CommonData", "CommonDataId"));
+            Add("Manage_CommonData", 7, Read("CommonData"));
+            Add("GateIn", 19, Read("Gate"));
+            Add("GateIn", 16, Insert("Gate", "GateId", false));
+            Add("GateIn", 17, Update("Gate", "GateId"));
+            Add("GateIn", 18, Delete("Gate", "GateId"));
+
+            (int Read, int Insert, int Update, int Delete, string Table)[] customerSettings =
+            {
+                (13, 1, 10, 7, "CustomerType"),
+                (14, 2, 11, 8, "CustomerCategory"),
+                (15, 3, 12, 9, "CustomerGroup"),
+            };
+            foreach (var setting in customerSettings)
+            {
+                string key = setting.Table + "Id";
+                Add("CustomerTypeCategoryGroupDetails", setting.Read, Read(setting.Table));
+                Add("CustomerTypeCategoryGroupDetails", setting.Insert, Insert(setting.Table, key, true));
+                Add("CustomerTypeCategoryGroupDetails", setting.Update, Update(setting.Table, key));
+                Add("CustomerTypeCategoryGroupDetails", setting.Delete, Delete(setting.Table, key));
+            }
+
+            Add("FetchBankDetail", 0, Read("Bank"));
+            Add("InsertBankName", 0, Insert("Bank", "BankId", false));
+            Add("UpdateBankName", 0, Update("Bank", "BankId"));
+            Add("DeleteBankName", 0, Delete("Bank", "BankId"));
+
+            string[] requirementLists = { "DepartmentDetail", "productionDetail" };
+            Add("SP_RequirementMaster", 1, Insert("Requirement", "SpRequirementID", true, requirementLists));
+            Add("SP_RequirementMaster", 2, Update("Requirement", "SpRequirementID", requirementLists));
+            Add("SP_RequirementMaster", 3, Read("Requirement"));
+            Add("SP_RequirementMaster", 4, Delete("Requirement", "SpRequirementID"));
+            Add("SP_RequirementMaster", 5, Check(null, false, new[] { "Code" }, "Requirement"));
+            Add("SP_RequirementMaster", 6, Read("Requirement.DepartmentDetail"));
+            Add("SP_RequirementMaster", 7, Read("Process", null, "ProcessName", "ShortCode"));
+            Add("FetchSystemDepartment", 0, Read("SystemDepartment"));
+
+            string[] processLists = { "DepartmentDetail", "ProcessParameter" };
+            Add("Process_Master", 1, Insert("Process", "ProcessId", true, processLists));
+            Add("Process_Master", 12, Update("Process", "ProcessId", processLists));
+            Add("Process_Master", 3, MoveProcess);
+            Add("Process_Master", 4, Update("Process", "ProcessId"));
+            Add("Process_Master", 5, Update("Process", "ProcessId"));
+            Add("Process_Master", 2, Read("Process", AllOrBlock));
+            Add("Process_Master", 6, Read("Process", (call, row) => call["ALLProcess"] != null || !IsTrue(Get(row, "IsDeleted"))));
+            Add("Process_Master", 7, call => Number("SequenceNo", NextNumber(Table("Process"), "SequenceNo")));
+            Add("Process_Master", 8, Read("Process"));
+            Add("Process_Master", 18, Check(null, false, new[] { "ShortCode" }, "Process"));
+            Add("Process_Master", 31, Check(null, false, new[] { "MenuName" }, "Process"));
+            Add("Process_Master", 43, Check(null, false, new[] { "ProcessId" }, "ProductionProcessMapping", "Requirement.productionDetail"));
+            Add("Process_Master", 19, Read("ProductionProcessMapping"));
+            Add("Process_Master", 26, Read("Process", (call, row) => IsTrue(Get(row, "IsFoundryReturn"))));
+            Add("SP_ProcessParameter", 4, Read("ProcessParameter", AllOrBlock));
+            Add("SP_ProcessParameter", 7, Read("Process.ProcessParameter"));
+
+            Add("UOM_Master", 1, Insert("UOM", "UOMId", false));
+            Add("UOM_Master", 3, Update("UOM", "UOMId"));
+            Add("UOM_Master", 4, Update("UOM", "UOMId"));
+            Add("UOM_Master", 5, Update("UOM", "UOMId"));
+            Add("UOM_Master", 2, Read("UOM"));
+            Add("UOM_Master", 6, Read("UOM", (call, row) => !IsTrue(Get(row, "IsDeleted"))));
+            Add("UOM_Master", 7, Check(null, false, new[] { "UOM" }, "UOM"));
+        }
+
+        /// <summary>
+        /// All rows with @IsAll, else those whose blocked state (IsDeleted) is @Block.
+        /// </summary>
+        private static bool AllOrBlock(Call call, DataRow row) => call.Flag("IsAll") || IsTrue(Get(row, "IsDeleted")) == call.Flag("Block");
+
+        /// <summary>
+        /// Sets name and remarks on the process @ProcessId with the sequence number
+        /// @processSequence, and @OtherSerialNo on @OtherProcessId: the two swap places.
+        /// </summary>
+        private Result MoveProcess(Call call)
+        {
+            DataRow row = Find("Process", "ProcessId", call["ProcessId"]);
+            if (row == null)
+                return Status(0);
+            Set(row, call, new[] { "processSequence", "OtherProcessId", "OtherSerialNo" });
+            SetValue(row, "SequenceNo", call["processSequence"]);
+            DataRow other = Find("Process", "ProcessId", call["OtherProcessId"]);
+            if (other != null)
+                SetValue(other, "SequenceNo", call["OtherSerialNo"]);
+            return Status(1);
+        }
+
+        /// <summary>
+        /// The customer update, which also removes the contacts whose ids @DeleteDataContact
+        /// lists and the images that the @ImageDelete rows name.
+        /// </summary>
+        private Func<Call, Result> UpdateCustomer(Func<Call, Result> update)
+        {
+            return call =>
+            {
+                object contacts = call["DeleteDataContact"];
+                object images = call["ImageDelete"];
+                call.Values.Remove("DeleteDataContact");
+                call.Values.Remove("ImageDelete");
+                Result result = update(call);
+                if (result.Status != 1)
+                    return result;
+
+                object id = call["CustomerId"];
+                foreach (string contact in (contacts as string ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                    RemoveRows(Table("Customer.Contact_Details"), row => Same(row["CustomerId"], id) && Same(Get(row, "ContactId"), contact));
+                foreach (DataRow image in ReadList(images as string))
+                    RemoveRows(Table("Customer.ImagePathDetails"), row => Same(row["CustomerId"], id) && Same(Get(row, "ImagePath"), image["ImagePath"]));
+                return result;
+            };
         }
 
         private void Add(string procedure, int selector, Func<Call, Result> rule) => procedures[$"{procedure}/{selector}"] = rule;
@@ -150,9 +278,7 @@ namespace SqlServerStandIn
                 Table($"{table}.{list}", key);
             return call =>
             {
-                object id = guidKey
-                    ? Guid.NewGuid()
-                    : target.Rows.Cast<DataRow>().Select(row => Convert.ToInt32(row[key])).DefaultIfEmpty(0).Max() + 1;
+                object id = guidKey ? Guid.NewGuid() : NextNumber(target, key);
                 DataRow row = target.Rows.Add();
                 row[key] = id;
                 Set(row, call, lists);
@@ -191,25 +317,25 @@ namespace SqlServerStandIn
                 DataRow row = Find(table, key, call[key]);
                 if (row == null)
                     return Status(0);
+                object id = row[key];
                 foreach (DataTable list in data.Tables.Cast<DataTable>().Where(t => t.TableName.StartsWith(table + ".")))
-                    RemoveRows(list, key, row[key]);
+                    RemoveRows(list, child => Same(Get(child, key), id));
                 row.Table.Rows.Remove(row);
                 return Status(1);
             };
         }
 
         /// <summary>
-        /// The rows of the tables that match each sent parameter naming one of their columns,
-        /// other than the row of the sent key: as a result set, or as RETURN 1 when there is one,
-        /// else 0.
+        /// The rows of the tables that hold each sent value of the compared columns, other than
+        /// the row of the sent key: as a result set, or as RETURN 1 when there is one, else 0.
         /// </summary>
-        private Func<Call, Result> Check(string key, bool asRows, params string[] tables)
+        private Func<Call, Result> Check(string key, bool asRows, string[] columns, params string[] tables)
         {
             return call =>
             {
                 object id = key == null ? null : call[key];
                 List<DataRow> rows = tables.SelectMany(t => Table(t).Rows.Cast<DataRow>())
-                    .Where(row => Matches(call, row, key) && !(id != null && Same(Get(row, key), id)))
+                    .Where(row => columns.All(c => Same(Get(row, c), call[c])) && !(id != null && Same(Get(row, key), id)))
                     .ToList();
                 if (!asRows)
                     return Status(rows.Count > 0 ? 1 : 0);
@@ -220,6 +346,17 @@ namespace SqlServerStandIn
         }
 
         private static Result Status(int status) => new Result { Status = status };
+
+        /// <summary>
+        /// A one-row result set holding a number.
+        /// </summary>
+        private static Result Number(string column, int value)
+        {
+            var rows = new DataTable();
+            rows.Columns.Add(column, typeof(int));
+            rows.Rows.Add(value);
+            return new Result { Rows = rows };
+        }
         #endregion
 
         #region tables
@@ -231,12 +368,18 @@ namespace SqlServerStandIn
             return table;
         }
 
+        /// <summary>
+        /// One more than the highest number in the column, 1 for none.
+        /// </summary>
+        private static int NextNumber(DataTable table, string column) =>
+            table.Rows.Cast<DataRow>().Select(row => Get(row, column)).Where(v => v != null && v is not DBNull).Select(Convert.ToInt32).DefaultIfEmpty(0).Max() + 1;
+
         private DataRow Find(string table, string key, object id) =>
             Table(table).Rows.Cast<DataRow>().FirstOrDefault(row => Same(Get(row, key), id));
 
-        private static void RemoveRows(DataTable table, string column, object value)
+        private static void RemoveRows(DataTable table, Func<DataRow, bool> which)
         {
-            foreach (DataRow row in table.Rows.Cast<DataRow>().Where(row => Same(Get(row, column), value)).ToList())
+            foreach (DataRow row in table.Rows.Cast<DataRow>().Where(which).ToList())
                 table.Rows.Remove(row);
         }
 
@@ -249,9 +392,17 @@ namespace SqlServerStandIn
             {
                 if (skip.Contains(name, StringComparer.OrdinalIgnoreCase))
                     continue;
-                DataColumn column = Column(row.Table, name) ?? row.Table.Columns.Add(name, typeof(object));
-                row[column] = value ?? DBNull.Value;
+                SetValue(row, name, value);
             }
+        }
+
+        /// <summary>
+        /// Sets the value on the row, adding the column when its table lacks it.
+        /// </summary>
+        private static void SetValue(DataRow row, string name, object value)
+        {
+            DataColumn column = Column(row.Table, name) ?? row.Table.Columns.Add(name, typeof(object));
+            row[column] = value ?? DBNull.Value;
         }
 
         /// <summary>
@@ -263,13 +414,13 @@ namespace SqlServerStandIn
             foreach (string list in lists.Where(call.Values.ContainsKey))
             {
                 DataTable target = Table($"{table}.{list}", key);
-                RemoveRows(target, key, id);
+                RemoveRows(target, row => Same(row[key], id));
                 foreach (DataRow source in ReadList(call[list] as string))
                 {
                     DataRow row = target.Rows.Add();
-                    row[key] = id;
                     foreach (DataColumn column in source.Table.Columns)
-                        row[Column(target, column.ColumnName) ?? target.Columns.Add(column.ColumnName, typeof(object))] = source[column];
+                        SetValue(row, column.ColumnName, source[column]);
+                    row[key] = id;
                 }
             }
         }
