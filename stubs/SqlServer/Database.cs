@@ -8,7 +8,7 @@ namespace SqlServerStandIn
     /// <summary>
     /// A procedure's failure, sent to the client as an ERROR token.
     /// </summary>
-    public sealed class ProcedureException : Exception
+    internal sealed class ProcedureException : Exception
     {
         public ProcedureException(int number, string message) : base(message)
         {
@@ -21,7 +21,7 @@ namespace SqlServerStandIn
     /// <summary>
     /// A procedure's answer: an optional result set and the RETURN status.
     /// </summary>
-    public sealed class Result
+    internal sealed class Result
     {
         public DataTable Rows { get; init; }
 
@@ -32,7 +32,7 @@ namespace SqlServerStandIn
     /// The sent parameters of one call, without their '@' and without the selector; names are
     /// compared ignoring case, as the repository writes both @StateId and @StateID.
     /// </summary>
-    public sealed class Call
+    internal sealed class Call
     {
         public Dictionary<string, object> Values { get; } = new(StringComparer.OrdinalIgnoreCase);
 
@@ -41,7 +41,7 @@ namespace SqlServerStandIn
         public bool Flag(string name) => Database.IsTrue(this[name]);
     }
 
-    public sealed class Database
+    internal sealed class Database
     {
         private readonly DataSet data = new DataSet();
         private readonly Dictionary<string, Func<Call, Result>> procedures = new(StringComparer.OrdinalIgnoreCase);

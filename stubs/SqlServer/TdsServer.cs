@@ -10,7 +10,7 @@ using System.Text;
 
 namespace SqlServerStandIn
 {
-    public sealed class TdsServer : IDisposable
+    public sealed class TdsServer
     {
         private const int PacketSize = 4096;
         private readonly TcpListener listener;
@@ -33,8 +33,6 @@ namespace SqlServerStandIn
         }
 
         public void Stop() => listener.Stop();
-
-        public void Dispose() => Stop();
 
         private async Task AcceptAsync()
         {
