@@ -7,7 +7,7 @@ namespace DAL.Tests
 {
     public class CountryStateCityTests : StandInTest
     {
-        private async Task<(int india, int gujarat, int kerala)> AddPlacesAsync()
+        private async Task AddPlacesAsync()
         {
             await Repository.InsertIntoCountryAsync(new CustomerMasterRequestContext { CountryName = "India", CountryCode = "IN" });
             await Repository.InsertIntoCountryAsync(new CustomerMasterRequestContext { CountryName = "Nepal", CountryCode = "NP" });
@@ -16,7 +16,6 @@ namespace DAL.Tests
             await Repository.InsertIntoCityAsync(new CustomerMasterRequestContext { StateID = 1, City = "Rajkot" });
             await Repository.InsertIntoCityAsync(new CustomerMasterRequestContext { StateID = 1, City = "Surat" });
             await Repository.InsertIntoCityAsync(new CustomerMasterRequestContext { StateID = 2, City = "Kochi" });
-            return (1, 1, 2);
         }
 
         [Fact]
