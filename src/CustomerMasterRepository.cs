@@ -318,11 +318,7 @@ namespace DAL
                 using (StringWriter sw = new StringWriter())
                 {
                     dtAddress.WriteXml(sw);
-                    // After WriteXml, the escaped "&lt;" and "&gt;" are turned back into literal
-                    // angle brackets. Any value containing those characters therefore reaches the
-                    // procedure as raw markup inside the XML string. The insert path passes the
-                    // XML text unchanged.
-                    parameters.Add(new Parameter("@Address_Details", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@Address_Details", sw.ToString()));
                 }
             }
 
@@ -334,7 +330,7 @@ namespace DAL
                 using (StringWriter sw = new StringWriter())
                 {
                     dtContact.WriteXml(sw);
-                    parameters.Add(new Parameter("@Contact_Details", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@Contact_Details", sw.ToString()));
                 }
             }
 
@@ -346,7 +342,7 @@ namespace DAL
                 using (StringWriter sw = new StringWriter())
                 {
                     dtBank.WriteXml(sw);
-                    parameters.Add(new Parameter("@Bank_Details", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@Bank_Details", sw.ToString()));
                 }
             }
 
@@ -362,7 +358,7 @@ namespace DAL
                 using (StringWriter sw = new StringWriter())
                 {
                     dtTestingCharges.WriteXml(sw);
-                    parameters.Add(new Parameter("@TestingChargeDetail", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@TestingChargeDetail", sw.ToString()));
                 }
             }
 
@@ -374,7 +370,7 @@ namespace DAL
                 using (StringWriter sw = new StringWriter())
                 {
                     dtTDCDetail.WriteXml(sw);
-                    parameters.Add(new Parameter("@TDCDetail", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@TDCDetail", sw.ToString()));
                 }
             }
 
@@ -392,7 +388,7 @@ namespace DAL
                 using (StringWriter sw = new StringWriter())
                 {
                     dtImage.WriteXml(sw);
-                    parameters.Add(new Parameter("@ImagePathDetails", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@ImagePathDetails", sw.ToString()));
                 }
             }
 
@@ -404,8 +400,6 @@ namespace DAL
                 using (StringWriter sw = new StringWriter())
                 {
                     dtDeleteImage.WriteXml(sw);
-                    // This is the one list in the update that is passed without the angle-bracket
-                    // replacement applied to the other lists.
                     parameters.Add(new Parameter("@ImageDelete", sw.ToString()));
                 }
             }
@@ -1216,9 +1210,7 @@ namespace DAL
                     // because TableName is set on the object passed in.
                     obj.dtDepartment.TableName = "DepartmentDetail";
                     obj.dtDepartment.WriteXml(dept);
-                    // The angle-bracket replacement runs here as well. Values in the department
-                    // table that contain "<" or ">" therefore become raw markup in the XML text.
-                    XML_Department = dept.ToString().Replace("&lt;", "<").Replace("&gt;", ">");
+                    XML_Department = dept.ToString();
                 }
             }
             // @DepartmentDetail is always sent: as XML when rows exist, otherwise as an empty
@@ -1268,7 +1260,7 @@ namespace DAL
                     // this call returns.
                     obj.dtDepartment.TableName = "DepartmentDetail";
                     obj.dtDepartment.WriteXml(sw);
-                    parameters.Add(new Parameter("@DepartmentDetail", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@DepartmentDetail", sw.ToString()));
                 }
             }
             else
@@ -1535,7 +1527,7 @@ namespace DAL
                     // on a copy.
                     obj.dtDepartment.TableName = "DepartmentDetail";
                     obj.dtDepartment.WriteXml(sw);
-                    parameters.Add(new Parameter("@DepartmentDetail", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@DepartmentDetail", sw.ToString()));
                 }
             }
             // Only positive times and tonnage are sent. Zero or a negative value leaves the
@@ -1556,7 +1548,7 @@ namespace DAL
                     // caller's table.
                     obj.dtProcessParameter.TableName = "ProcessParameter";
                     obj.dtProcessParameter.WriteXml(sw);
-                    XML = sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">");
+                    XML = sw.ToString();
                 }
             }
             parameters.Add(new Parameter("@IsInspProcess", obj.IsInspProcess));
@@ -1622,7 +1614,7 @@ namespace DAL
                 {
                     obj.dtDepartment.TableName = "DepartmentDetail";
                     obj.dtDepartment.WriteXml(sw);
-                    parameters.Add(new Parameter("@DepartmentDetail", sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">")));
+                    parameters.Add(new Parameter("@DepartmentDetail", sw.ToString()));
                 }
             }
             parameters.Add(new Parameter("@IsStockTransferReq", obj.IsStockTransferReq));
@@ -1634,7 +1626,7 @@ namespace DAL
                 {
                     obj.dtProcessParameter.TableName = "ProcessParameter";
                     obj.dtProcessParameter.WriteXml(sw);
-                    XML = sw.ToString().Replace("&lt;", "<").Replace("&gt;", ">");
+                    XML = sw.ToString();
                 }
             }
             parameters.Add(new Parameter("@IsInspProcess", obj.IsInspProcess));

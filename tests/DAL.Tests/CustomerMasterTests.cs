@@ -68,6 +68,7 @@ namespace DAL.Tests
 
             CustomerMasterRequestContext edit = NewCustomer("Shree Castings Pvt", "C01");
             edit.CustomerId = id;
+            edit.AddressList[0].Address = "Plot 4 <rear gate>, GIDC";
             edit.BankList = new List<BankDetail> { new BankDetail { BankId = 2, AccountNo = "002-200" }, new BankDetail { BankId = 3, AccountNo = "003-300" } };
             edit.TestingChargesList = null;
             edit.ContactList = null;

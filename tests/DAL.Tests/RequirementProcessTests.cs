@@ -46,7 +46,7 @@ namespace DAL.Tests
             Assert.Equal(1, await Repository.InsertIntoSpRequirementMasterAsync(new CustomerMasterRequestContext
             {
                 SpRequirement = "Shot blasting", Code = "SB",
-                dtDepartment = Table("DepartmentId", "DepartmentName", new object[] { 1, "Production" }, new object[] { 2, "Quality" }),
+                dtDepartment = Table("DepartmentId", "DepartmentName", new object[] { 1, "Production" }, new object[] { 2, "Quality <NDT>" }),
                 dtCheckedRecord = new List<ProductionDetail> { new ProductionDetail { ProcessId = moulding } }
             }));
             await Repository.InsertIntoSpRequirementMasterAsync(new CustomerMasterRequestContext { SpRequirement = "Painting", Code = "PT" });
@@ -54,13 +54,13 @@ namespace DAL.Tests
             var id = (Guid)(await Repository.FetchSpRequirementDetailAsync(new CustomerMasterRequestContext { ProcessCode = "SB" })).Rows.Cast<DataRow>().Single()["SpRequirementID"];
             var request = new CustomerMasterRequestContext { SpRequirementID = id };
             Assert.Equal("Shot blasting", (await Repository.FetchSpRequirementDetailAsync(request)).Rows.Cast<DataRow>().Single()["SpRequirement"]);
-            Assert.Equal(new[] { "Production", "Quality" }, Names(await Repository.FetchDepartmentAsync(request), "DepartmentName"));
+            Assert.Equal(new[] { "Production", "Quality <NDT>" }, Names(await Repository.FetchDepartmentAsync(request), "DepartmentName"));
             Assert.Equal(2, (await Repository.FetchSpRequirementDetailAsync(new CustomerMasterRequestContext())).Rows.Count);
 
             request.SpRequirement = "Shot blasting, steel grit";
-            request.dtDepartment = Table("DepartmentId", "DepartmentName", new object[] { 3, "Stores" });
+            request.dtDepartment = Table("DepartmentId", "DepartmentName", new object[] { 3, "Stores <main>" });
             Assert.Equal(1, await Repository.UpdateSpRequirementMasterAsync(request));
-            Assert.Equal(new[] { "Stores" }, Names(await Repository.FetchDepartmentAsync(request), "DepartmentName"));
+            Assert.Equal(new[] { "Stores <main>" }, Names(await Repository.FetchDepartmentAsync(request), "DepartmentName"));
             Assert.Equal("Shot blasting, steel grit", (await Repository.FetchSpRequirementDetailAsync(request)).Rows[0]["SpRequirement"]);
 
             Assert.Equal(1, await Repository.CheckCodeDuplicateAsync(new CustomerMasterRequestContext { Code = "SB" }));
@@ -102,12 +102,12 @@ namespace DAL.Tests
             var edit = new CustomerMasterRequestContext
             {
                 ProcessId = moulding, ProcessName = "Moulding", MenuName = "Moulding menu", Remarks = "green sand", ShortCodeTrans = "  ", DisplayNameTrans = "Moulded",
-                dtProcessParameter = Table("ProcessParameterID", "Value", new object[] { 2, "4.0" })
+                dtProcessParameter = Table("ProcessParameterID", "Value", new object[] { 2, "<= 4.0" })
             };
             Assert.Equal(1, await Repository.ProcessUpateAsync(edit));
             DataRow process = (await Repository.FetchProcessNameByIdAsync(new CustomerMasterRequestContext { ProcessId = moulding })).Rows[0];
             Assert.Equal(("MLD", "Moulded", "green sand"), ((string)process["ShortCode"], (string)process["DisplayName"], (string)process["Remarks"]));
-            Assert.Equal(new[] { "4.0" }, Names(await Repository.FetchProcessParameterMappingAsync(edit), "Value"));
+            Assert.Equal(new[] { "<= 4.0" }, Names(await Repository.FetchProcessParameterMappingAsync(edit), "Value"));
 
             Assert.Equal(1, await Repository.UpdateProcessMasterAsync(new CustomerMasterRequestContext { ProcessId = moulding, ProcessName = "Moulding", SerialNo = 2, OtherProcessId = fettling, OtherSerialNo = 1 }));
             DataTable all = await Repository.FetchProcessDetailsAsync(new CustomerMasterRequestContext { ISALL = true });
