@@ -538,8 +538,7 @@ namespace DAL
 
                     await con.OpenAsync();
                     await cmd.ExecuteNonQueryAsync();
-                    bool result = Convert.ToBoolean(Convert.ToInt32(returnParam.Value));                    
-                    isSuccess = result;
+                    isSuccess = Convert.ToBoolean(Convert.ToInt32(returnParam.Value));
                 }
             }
             return isSuccess;
