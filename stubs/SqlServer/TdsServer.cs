@@ -148,7 +148,9 @@ namespace SqlServerStandIn
             // ENVCHANGE: the SQL collation, without which SqlClient sends no string parameter.
             w.Write((byte)0xE3);
             w.Write((ushort)8);
-            w.Write(new byte[] { 7, 5, 0x09, 0x04, 0xD0, 0x00, 0x34, 0 });
+            w.Write(new byte[] { 7, 5 });
+            w.Write(TokenWriter.Collation);
+            w.Write((byte)0);
 
             const string program = "SQL Server stand-in";
             w.Write((byte)0xAD); // LOGINACK
@@ -278,7 +280,7 @@ namespace SqlServerStandIn
         /// </summary>
         private sealed class TokenWriter : BinaryWriter
         {
-            private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+            public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
             public TokenWriter() : base(new MemoryStream(), Encoding.Unicode) { }
 
