@@ -238,7 +238,7 @@ namespace SqlServerStandIn
                 DataTable rows = source.Clone();
                 foreach (DataRow row in source.Rows)
                 {
-                    if (Matches(call, row, null) && (where == null || where(call, row)))
+                    if (Matches(call, row) && (where == null || where(call, row)))
                         rows.ImportRow(row);
                 }
                 if (columns.Length > 0)
@@ -256,7 +256,7 @@ namespace SqlServerStandIn
             Table(parent, parentKey);
             return call =>
             {
-                List<object> keys = Table(child).Rows.Cast<DataRow>().Where(row => Matches(call, row, null)).Select(row => Get(row, parentKey)).ToList();
+                List<object> keys = Table(child).Rows.Cast<DataRow>().Where(row => Matches(call, row)).Select(row => Get(row, parentKey)).ToList();
                 DataTable rows = Table(parent).Clone();
                 foreach (DataRow row in Table(parent).Rows)
                 {
@@ -447,14 +447,14 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// True when each sent, non-null parameter that names a column of the row's table (but
-        /// the one left out) holds the row's value.
+        /// True when each sent, non-null parameter that names a column of the row's table holds
+        /// the row's value.
         /// </summary>
-        private static bool Matches(Call call, DataRow row, string leaveOut)
+        private static bool Matches(Call call, DataRow row)
         {
             foreach ((string name, object value) in call.Values)
             {
-                if (value == null || name.Equals(leaveOut, StringComparison.OrdinalIgnoreCase))
+                if (value == null)
                     continue;
                 DataColumn column = Column(row.Table, name);
                 if (column != null && !Same(row[column], value))
