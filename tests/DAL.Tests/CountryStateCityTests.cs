@@ -1,3 +1,4 @@
+using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using DAL.Models.Request;
@@ -30,10 +31,10 @@ namespace DAL.Tests
             await Repository.InsertIntoCityAsync(new CustomerMasterRequestContext { StateID = 2, City = "Kathmandu" });
 
             var countries = await Repository.FetchCountryAsync();
-            Assert.Equal(new[] { "India", "Nepal" }, countries.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["CountryName"]));
+            Assert.Equal(new[] { "India", "Nepal" }, countries.Rows.Cast<DataRow>().Select(r => (string)r["CountryName"]));
             Assert.Equal("GJ", (await Repository.FetchStateByStateIdAsync(new CustomerMasterRequestContext { StateID = 1 })).Rows[0]["StateCode"]);
-            Assert.Equal("Nepal", (await Repository.FetchCountryByStateAsync(new CustomerMasterRequestContext { StateID = 2 })).Rows.Cast<System.Data.DataRow>().Single()["CountryName"]);
-            Assert.Equal("Bagmati", (await Repository.FetchStateFromCityIDAsync(new CustomerMasterRequestContext { CityID = 3 })).Rows.Cast<System.Data.DataRow>().Single()["State"]);
+            Assert.Equal("Nepal", (await Repository.FetchCountryByStateAsync(new CustomerMasterRequestContext { StateID = 2 })).Rows.Cast<DataRow>().Single()["CountryName"]);
+            Assert.Equal("Bagmati", (await Repository.FetchStateFromCityIDAsync(new CustomerMasterRequestContext { CityID = 3 })).Rows.Cast<DataRow>().Single()["State"]);
             Assert.Equal(3, (await Repository.FetchCityAllAsync(new CustomerMasterRequestContext())).Rows.Count);
         }
 
